@@ -170,10 +170,10 @@ namespace PlayerBuildProgramLibrary
             var normalizedString = unsafeFileName.Trim().Normalize(NormalizationForm.FormD);
             var stringBuilder = new System.Text.StringBuilder();
 
-            var charEnumator = StringInfo.GetTextElementEnumerator(normalizedString);
-            while (charEnumator.MoveNext())
+            var charEnumerator = StringInfo.GetTextElementEnumerator(normalizedString);
+            while (charEnumerator.MoveNext())
             {
-                var c = charEnumator.GetTextElement();
+                var c = charEnumerator.GetTextElement();
                 // Invalid characters are all single chars, so only one-char elements are checked;
                 // "a/b" becomes "ab".
                 if (c.Length == 1 && InvalidFilenameChars.Contains(c[0]))
