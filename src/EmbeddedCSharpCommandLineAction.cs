@@ -45,7 +45,7 @@ namespace PlayerBuildProgramLibrary
         /// </summary>
         internal static void SetupForPlayer(PlayerBuildProgramBase playerBuildProgramBase)
         {
-            s_NetCoreRunPath = (NPath)playerBuildProgramBase.EditorConfig.NetCoreRunPath;
+            s_NetCoreRunPath = playerBuildProgramBase.EditorConfig.NetCoreRunPath;
             s_EntryPointAssembly = playerBuildProgramBase.GetType().Assembly;
         }
 

@@ -23,7 +23,7 @@ namespace PlayerBuildProgramLibrary
 
         protected override int Run(string[] args)
         {
-            return Run((NPath)args[0], (NPath)args[1]);
+            return Run(args[0], args[1]);
         }
 
         protected abstract int Run(NPath input, NPath output);
@@ -130,7 +130,7 @@ namespace PlayerBuildProgramLibrary
 
         public static NPath SetupCopyFileTo(NPath destinationDirectory, NPath sourceFile)
         {
-            return s_CopyTool.Setup((NPath)$"{destinationDirectory}/{sourceFile.FileName}", sourceFile);
+            return s_CopyTool.Setup($"{destinationDirectory}/{sourceFile.FileName}", sourceFile);
         }
 
         public static IEnumerable<NPath> SetupCopyOfGeneratedFilesInDirectory(NPath destinationDirectory, NPath sourceDirectory, Func<NPath, bool> shouldCopy = null)
@@ -159,7 +159,7 @@ namespace PlayerBuildProgramLibrary
                 .Select(sourceFile =>
             {
                 var relativeFile = sourceFile.RelativeTo(sourceDirectory);
-                return s_CopyTool.Setup((NPath)$"{destinationDirectory}/{relativeFile}", sourceFile);
+                return s_CopyTool.Setup($"{destinationDirectory}/{relativeFile}", sourceFile);
             });
             return copiedFiles;
         }
@@ -189,7 +189,7 @@ namespace PlayerBuildProgramLibrary
             }
 
             // FormC recomposes what remains, so "e" plus U+0301 becomes "é".
-            return (NPath)stringBuilder
+            return stringBuilder
                 .ToString()
                 .Normalize(NormalizationForm.FormC);
         }

@@ -25,7 +25,7 @@ public class ExamplePlayerBuildProgram : PlayerBuildProgramBase
         var assemblyFolder = Path.GetDirectoryName(assembly.ToString()).ToNPath();
         var outputFolder = args[2].ToNPath();
 
-        featureExtractor.Setup((NPath)$"{outputFolder}/featuresChecked.txt", args[0].ToNPath(), assemblyFolder, assembly);
+        featureExtractor.Setup($"{outputFolder}/featuresChecked.txt", args[0].ToNPath(), assemblyFolder, assembly);
         FilesHelper.SetupCopyOfExistingFilesInDirectory(outputFolder, assemblyFolder, FilesHelper.SkipMetaFiles).ToArray();
     }
 }
